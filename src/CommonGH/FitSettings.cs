@@ -1,0 +1,31 @@
+using Grasshopper.Kernel;
+
+namespace PlanFinderGH
+{
+    internal class FitSettings
+    {
+
+        internal double ThresholdScore { get; set; }
+        internal int WallWidthInterior { get; set; } = 100;
+        internal int WallWithExterior { get; set; } = 200;
+        internal double DownScaling { get; set; } = 0.98;
+        internal double UpScaling { get; set; } = 1.05;
+        internal int AmountOptions { get; set; } = 3;
+        internal int UnitSystem { get; set; } = 4;
+
+        public FitSettings()
+        {
+        }
+
+        public FitSettings(int wallWidthInterior, int wallWithExterior, double downScaling, double upScaling, double thresholdScore, int amountOptions, int unitSystem)
+        {
+            WallWidthInterior = wallWidthInterior;
+            WallWithExterior = wallWithExterior;
+            DownScaling = downScaling;
+            UpScaling = upScaling;
+            ThresholdScore = thresholdScore;
+            AmountOptions = amountOptions;
+            UnitSystem = unitSystem;
+        }
+    }
+}

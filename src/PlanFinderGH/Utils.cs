@@ -1,0 +1,35 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using System.Linq;
+
+namespace PlanFinderGH
+{
+    internal static class Utils
+    {
+        /// <summary>
+        /// Get integer from Garsshopper Tree, only first one
+        /// </summary>
+        /// <returns>-1 if fails</returns>
+        internal static int GetIntFromBranch(int index, GH_Structure<GH_Integer> GHTree)
+        {
+            int value = -1;
+            if (GHTree.Count() > index)
+            {
+                try
+                {
+                    var branch = GHTree.get_Branch(index);
+                    if (branch != null && branch.Count > 0)
+                    {
+                        GH_Convert.ToInt32(branch[0], out value, GH_Conversion.Both);
+                    }
+                }
+                catch
+                {
+                }
+            }
+            return value;
+        }
+
+    }
+}
