@@ -121,8 +121,8 @@ namespace PlanFinderGH
                 return point.Location;
             }
 
-            ((Curve)entrance).TryGetPolyline(out Polyline ends);
-            return new Point3d((ends[0].X + ends[^1].X) / 2, (ends[0].Y + ends[^1].Y) / 2, ends[0].Z);
+            Point3d start = ((Curve)entrance).PointAtStart, end = ((Curve)entrance).PointAtEnd;
+            return new Point3d((start.X + end.X) / 2, (start.Y + end.Y) / 2, start.Z);
         }
     }
 }

@@ -43,11 +43,17 @@ namespace Rhino.Geometry
         }
     }
 
-    public abstract class Curve : GeometryBase
+    public class Curve : GeometryBase
     {
         public override ObjectType ObjectType => ObjectType.Curve;
+        public Point3d PointAtStart { get; init; }
+        public Point3d PointAtEnd { get; init; }
 
-        public abstract bool TryGetPolyline(out Polyline polyline);
+        public virtual bool TryGetPolyline(out Polyline polyline)
+        {
+            polyline = null;
+            return false;
+        }
     }
 
     public class Polyline : List<Point3d>
@@ -62,6 +68,8 @@ namespace Rhino.Geometry
         public PolylineCurve(IEnumerable<Point3d> points)
         {
             this.points = points.ToArray();
+            PointAtStart = this.points[0];
+            PointAtEnd = this.points[^1];
         }
 
         public override bool TryGetPolyline(out Polyline polyline)

@@ -50,7 +50,7 @@ namespace PlanFinderGH.Tests
         [Fact]
         public void FindsBestPlansFirstForEachBranch()
         {
-            var (_, outputs) = Find(new[] { Boundaries[0], Rectangle(100, 50, 7, 6) }, new[] { Entrances[0], Entrance(105, 56) });
+            var (_, outputs) = Find(new[] { Boundaries[0], Rectangle(100, 50, 7, 6) }, new[] { Entrances[0], new[] { new GH_Curve { Value = new Curve { PointAtStart = new Point3d(104, 56, 0), PointAtEnd = new Point3d(106, 56, 0) } } } });
 
             Assert.Equal(new[] { "Successful", "Successful" }, Feedback(outputs));
             double[][] boxes = { new double[] { 0, 0, 9, 7 }, new double[] { 100, 50, 107, 56 } };
