@@ -30,7 +30,7 @@ namespace PlanFinderGH
             Tuple<List<GHPlan>, string>[] plansGH = new Tuple<List<GHPlan>, string>[boundaryCurveTreeGH.PathCount];
             for (int bIndex = 0; bIndex < boundaryCurveTreeGH.PathCount; bIndex++)
             {
-                // Check and fail entire branch if one is misssing
+                // Check and fail entire branch if one is missing
                 Tuple<InputGeometry, Tuple<bool, string>> checkInputResults = ValidateInput(boundaryCurveTreeGH, bIndex, entranceTreeGH, facadeTreeGH);
                 if (checkInputResults.Item2.Item1) // all good
                 {
@@ -94,7 +94,7 @@ namespace PlanFinderGH
                 return Tuple.Create(new InputGeometry(), Tuple.Create(false, "Boundary cannot be cast to curve"));
             }
 
-            // Calc the area of the boundary, and make sure it is signicicantly bigger than 0 (does not work otherwise)
+            // Calc the area of the boundary, and make sure it is significantly bigger than 0 (does not work otherwise)
             AreaMassProperties area = AreaMassProperties.Compute(boundary);
             if (area == null) // can not compute center
             {
@@ -164,7 +164,7 @@ namespace PlanFinderGH
             IEnumerable<Curve> interiorWalls = plan.Item1.InteriorWalls.Select(wall => wall.Item1);
             IEnumerable<Curve> exteriorWalls = plan.Item1.ExteriorWalls.Select(wall => wall.Item1);
             IEnumerable<Curve> doors = plan.Item1.Doors.Select(door => door.Item1);
-            IEnumerable<Curve> glass = plan.Item1.Glass.Select(glasure => glasure.Item1);
+            IEnumerable<Curve> glass = plan.Item1.Glass.Select(glazing => glazing.Item1);
             IEnumerable<Curve> windowFrames = plan.Item1.WindowFrames.Select(windowFrame => windowFrame.Item1);
 
             List<Curve> furniture = new List<Curve>();

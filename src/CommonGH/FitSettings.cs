@@ -7,7 +7,7 @@ namespace PlanFinderGH
 
         internal double ThresholdScore { get; set; }
         internal int WallWidthInterior { get; set; } = 100;
-        internal int WallWithExterior { get; set; } = 200;
+        internal int WallWidthExterior { get; set; } = 200;
         internal double DownScaling { get; set; } = 0.98;
         internal double UpScaling { get; set; } = 1.05;
         internal int AmountOptions { get; set; } = 3;
@@ -17,10 +17,10 @@ namespace PlanFinderGH
         {
         }
 
-        public FitSettings(int wallWidthInterior, int wallWithExterior, double downScaling, double upScaling, double thresholdScore, int amountOptions, int unitSystem)
+        public FitSettings(int wallWidthInterior, int wallWidthExterior, double downScaling, double upScaling, double thresholdScore, int amountOptions, int unitSystem)
         {
             WallWidthInterior = wallWidthInterior;
-            WallWithExterior = wallWithExterior;
+            WallWidthExterior = wallWidthExterior;
             DownScaling = downScaling;
             UpScaling = upScaling;
             ThresholdScore = thresholdScore;

@@ -24,15 +24,15 @@ namespace PlanFinderGH
 
         protected static GH_Point PointToGHPoint(Point3d point)
         {
-            GH_Point gH_Point = new GH_Point();
-            GH_Convert.ToGHPoint(point, GH_Conversion.Both, ref gH_Point);
-            return gH_Point;
+            GH_Point ghPoint = new GH_Point();
+            GH_Convert.ToGHPoint(point, GH_Conversion.Both, ref ghPoint);
+            return ghPoint;
         }
           protected static GH_Number DoubleToGHNumber(double value)
         {
-            GH_Number gH_Number = new GH_Number();
-            GH_Convert.ToGHNumber(value, GH_Conversion.Both, ref gH_Number);
-            return gH_Number;
+            GH_Number ghNumber = new GH_Number();
+            GH_Convert.ToGHNumber(value, GH_Conversion.Both, ref ghNumber);
+            return ghNumber;
         }
 
         protected void SetGHPlanMeta(double score, RhinoRoom[] rooms)

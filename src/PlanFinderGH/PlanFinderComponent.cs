@@ -77,7 +77,7 @@ namespace PlanFinderGH
                     input.Item1.Entrances.Select(entrance => c.ToPlan(EntrancePoint(entrance))).ToList(),
                     input.Item1.Facades.Select(facade => c.ToPlan(facade)).ToList(),
                     Utils.GetIntFromBranch(bIndex, bedTreeGH), Utils.GetIntFromBranch(bIndex, bathTreeGH), settings.DownScaling, settings.UpScaling,
-                    settings.ThresholdScore, settings.AmountOptions, settings.WallWidthInterior, settings.WallWithExterior);
+                    settings.ThresholdScore, settings.AmountOptions, settings.WallWidthInterior, settings.WallWidthExterior);
             });
 
             DimensionalFilterResultFilter.Apply(results, filters);

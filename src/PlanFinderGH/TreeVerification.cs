@@ -11,7 +11,7 @@ namespace PlanFinderGH
           GH_Structure<IGH_GeometricGoo> entranceTreeGH,
           GH_Structure<GH_Curve> facadeTreeGH,
           GH_Structure<GH_Integer> bedTreeGH,
-          GH_Structure<GH_Integer> bathThreeGH
+          GH_Structure<GH_Integer> bathTreeGH
           )
         {
             // Does not make sense
@@ -42,11 +42,11 @@ namespace PlanFinderGH
             return true;
         }
 
-        private static bool SamePathCountIfThere<T>(GH_Structure<T> facadeTreeGH, int boundaryCurveTreePathCount) where T : IGH_Goo
+        private static bool SamePathCountIfThere<T>(GH_Structure<T> treeGH, int boundaryCurveTreePathCount) where T : IGH_Goo
         {
-            if (!facadeTreeGH.IsEmpty)
+            if (!treeGH.IsEmpty)
             {
-                if (facadeTreeGH.PathCount != boundaryCurveTreePathCount)
+                if (treeGH.PathCount != boundaryCurveTreePathCount)
                 {
                     return false;
                 }

@@ -8,17 +8,17 @@ namespace PlanFinderGH
     internal static class Utils
     {
         /// <summary>
-        /// Get integer from Garsshopper Tree, only first one
+        /// Get integer from Grasshopper Tree, only first one
         /// </summary>
         /// <returns>-1 if fails</returns>
-        internal static int GetIntFromBranch(int index, GH_Structure<GH_Integer> GHTree)
+        internal static int GetIntFromBranch(int index, GH_Structure<GH_Integer> treeGH)
         {
             int value = -1;
-            if (GHTree.Count() > index)
+            if (treeGH.Count() > index)
             {
                 try
                 {
-                    var branch = GHTree.get_Branch(index);
+                    var branch = treeGH.get_Branch(index);
                     if (branch != null && branch.Count > 0)
                     {
                         GH_Convert.ToInt32(branch[0], out value, GH_Conversion.Both);
