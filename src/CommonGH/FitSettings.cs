@@ -11,7 +11,7 @@ namespace PlanFinderGH
         internal double DownScaling { get; set; } = 0.98;
         internal double UpScaling { get; set; } = 1.05;
         internal int AmountOptions { get; set; } = 3;
-        internal int UnitSystem { get; set; } = 4;
+        internal int UnitSystem { get; set; } = (int)Rhino.UnitSystem.Meters;
 
         public FitSettings()
         {
